@@ -44,6 +44,7 @@ namespace IxriFen
                     Module1.delete(managedCallback);
                 }
             }
+            this.m_pDeviceLink = Module1.ea((CDeviceLink*) Module1.@new((uint) sizeof(CDeviceLink)), this.m_pCallback);
         }
 
         public event ProgressHandler Progress

@@ -1,0 +1,9 @@
+namespace IxriFen
+{
+    using System;
+
+    internal struct UnmanagedCallback
+    {
+        internal IntPtr m_api;
+    }
+}
