@@ -144,6 +144,7 @@ namespace IxriFen
             {
                 this.m_progressHandler((Status) status, percent);
             }
+            this.raise_Progress((Status) status, percent);
             GC.KeepAlive(this);
         }
 
