@@ -156,7 +156,7 @@ namespace IxriFen
             }
             else
             {
-                this.Finalize();
+                this.Cleanup();
             }
         }
 

@@ -6,10 +6,10 @@ namespace IxriFen
     {
         private void em()
         {
-            this.Finalize();
+            this.Cleanup();
         }
 
-        private unsafe void Finalize()
+        private unsafe void Cleanup()
         {
             lock (this.m_cleanupLock)
             {
