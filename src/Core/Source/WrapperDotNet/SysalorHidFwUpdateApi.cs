@@ -22,26 +22,26 @@ namespace IxriFen
             this.m_devicePresentHandler = null;
             this.m_deviceAbsentHandler = null;
             this.m_progressHandler = null;
-            UnmanagedCallback* managedCallback = (UnmanagedCallback*) Module1.@new(8u);
-            bool flag = false;
+            UnmanagedCallback* callback = (UnmanagedCallback*) Module1.@new((uint) sizeof(UnmanagedCallback));
+            bool constructed = false;
             try
             {
-                if (managedCallback != null)
+                if (callback != null)
                 {
-                    this.m_pCallback = Module1.bq(managedCallback, this);
-                    flag = true;
+                    this.m_pCallback = Module1.bq(callback, this);
+                    constructed = true;
                 }
                 else
                 {
                     this.m_pCallback = null;
-                    flag = true;
+                    constructed = true;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
-                    Module1.delete(managedCallback);
+                    Module1.delete(callback);
                 }
             }
             this.m_pDeviceLink = Module1.ea((CDeviceLink*) Module1.@new((uint) sizeof(CDeviceLink)), this.m_pCallback);
@@ -64,12 +64,12 @@ namespace IxriFen
         }
 
         [SpecialName]
-        protected void raise_Progress(Status value0, int value1)
+        protected void raise_Progress(Status status, int percent)
         {
             ProgressHandler progress = this.m_progressEvent;
             if (progress != null)
             {
-                progress(value0, value1);
+                progress(status, percent);
             }
         }
 
@@ -106,10 +106,9 @@ namespace IxriFen
 
         public unsafe void CloseDevice()
         {
-            NotifyDataType* notifyDataTypePtr = this.m_pOpenDevice;
-            if (notifyDataTypePtr != null)
+            if (this.m_pOpenDevice != null)
             {
-                Module1.ee(this.m_pDeviceLink, notifyDataTypePtr);
+                Module1.ee(this.m_pDeviceLink, this.m_pOpenDevice);
                 this.m_pOpenDevice = null;
             }
         }
