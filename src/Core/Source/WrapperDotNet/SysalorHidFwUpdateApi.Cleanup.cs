@@ -4,7 +4,7 @@ namespace IxriFen
 
     public partial class SysalorHidFwUpdateApi
     {
-        private void em()
+        private void Destroy()
         {
             this.Cleanup();
         }

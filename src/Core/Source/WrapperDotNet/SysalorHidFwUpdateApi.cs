@@ -151,7 +151,7 @@ namespace IxriFen
         {
             if (disposing)
             {
-                this.em();
+                this.Destroy();
             }
             else
             {
