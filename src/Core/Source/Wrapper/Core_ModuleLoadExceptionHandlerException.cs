@@ -36,38 +36,37 @@ namespace CrtImplementationDetails
         public override string ToString()
         {
             object[] args = new object[4];
-            string innerException;
-            string nestedException;
-            Type type = base.GetType();
-            args[0] = type;
+            string message;
+            string exception;
+            args[0] = base.GetType();
             if (base.Message != null)
             {
-                innerException = base.Message;
+                message = base.Message;
             }
             else
             {
-                innerException = string.Empty;
+                message = string.Empty;
             }
-            args[1] = innerException;
+            args[1] = message;
             if (base.InnerException != null)
             {
-                nestedException = base.InnerException.ToString();
+                exception = base.InnerException.ToString();
             }
             else
             {
-                nestedException = string.Empty;
+                exception = string.Empty;
             }
-            args[2] = nestedException;
+            args[2] = exception;
             if (this.NestedException != null)
             {
-                nestedException = this.NestedException.ToString();
+                exception = this.NestedException.ToString();
             }
             else
             {
-                nestedException = string.Empty;
+                exception = string.Empty;
             }
-            args[3] = nestedException;
-            string s = string.Format("\n{0}: {1}\n--- Start of primary exception ---\n{2}\n--- End of primary exception ---\n\n--- Start of nested exception ---\n{3}\n--- End of nested exception ---\n", args);
+            args[3] = exception;
+            string s = string.Format(formatString, args);
             GC.KeepAlive(this);
             return s;
         }
